@@ -281,7 +281,7 @@ namespace VeldaRen.htmlParser
                             break;
 					}
 				}
-			} while( cur.Type != sym.eof );
+			} while( top.Type != sym.eof || cur.Type != sym.eof );
 		}
 
 		/// <summary>

@@ -67,6 +67,15 @@ namespace VeldaRen.htmlParser.Tests
 		}
 
 		[Fact]
+		public void StmlParser_closes_tags_still_open_at_the_end()
+		{
+			XmlDocument xmlDoc, refDoc;
+			new StmlParser().Parser2DOM("<html><body><p>unclosed", out xmlDoc, out refDoc);
+			Assert.Equal("<html refId=\"0\"><body refId=\"1\"><p refId=\"2\"></p></body></html>", xmlDoc.OuterXml);
+			Assert.Equal(3, refDoc.SelectNodes("//srcTag/endTag").Count);
+		}
+
+		[Fact]
 		public void StmlParser_wraps_a_parser_failure()
 		{
 			string x, r;
