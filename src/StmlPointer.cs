@@ -8,6 +8,7 @@ namespace VeldaRen.htmlParser
 	/// <summary>
 	/// Maps positions in the reference document back onto the HTML source it was built from;
 	/// htmlString must be the same source text, since every offset is read against it.
+	/// It is kept lowered, as SrcPreLexer read it, so names compare with the reference's names.
 	/// </summary>
 	public class StmlPointer 
 	{
@@ -16,7 +17,7 @@ namespace VeldaRen.htmlParser
 		
 		public StmlPointer (string htmlString, XmlDocument refDoc)
 		{
-			this.htmlString = htmlString;
+			this.htmlString = new SrcPreLexer().toLower(htmlString);
 			this.refDoc = refDoc;
 		}
 		

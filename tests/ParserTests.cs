@@ -109,6 +109,17 @@ namespace VeldaRen.htmlParser.Tests
 			Assert.True(p.TagBrackets(p.TagPointer("3")).isEqual(new Pair(-1, -1)));
 		}
 
+		[Fact]
+		public void StmlPointer_AttrName_finds_names_written_in_capitals()
+		{
+			const string src = "<HTML><HEAD><STYLE type=\"text/css\"></STYLE></HEAD><BODY><A HREF=\"x.html\">Go</A>" +
+				"<INPUT TYPE=text></BODY></HTML>";
+			StmlPointer p = Pointer(src);
+			Assert.Equal(src.IndexOf("HREF"), p.AttrName(p.TagPointer("4"), "href").Begin);
+			Assert.Equal(new Pair(src.IndexOf("TYPE"), src.IndexOf("TYPE") + 3).ToString(),
+				p.AttrName(p.TagPointer("5"), "type").ToString());
+		}
+
 		class ByName : XmlSearcher
 		{
 			public string name;
