@@ -23,8 +23,7 @@ namespace VeldaRen.htmlParser
 		private string xmlString;
 		private XmlDocument doc = new XmlDocument();
 		/// <summary>
-		/// Never reset, so once a parse is cancelled, every later call on the same instance returns
-		/// early as well.
+		/// Reset at the start of every call, so a cancel stops only the call it was set in.
 		/// </summary>
 		private bool CancelParse = false;
 
@@ -38,6 +37,8 @@ namespace VeldaRen.htmlParser
 		public string Parser(string htmlString)
 		{
 			this.htmlString = htmlString;
+			CancelParse = false;
+			xmlString = null;
 			string str = ""; //переменная для скопирования строки
 			
 			//********PreLexer********
@@ -159,6 +160,7 @@ namespace VeldaRen.htmlParser
 		public XmlDocument Parser2DOM(string htmlString)
 		{
 			this.htmlString = htmlString;
+			doc = new XmlDocument();
 			
 			// Subscribes again on every call, so repeated calls stack duplicate handlers; EHandler
 			// only cancels on parser errors.
@@ -166,8 +168,7 @@ namespace VeldaRen.htmlParser
 			
 			xmlString = this.Parser(htmlString);
 
-			// On cancellation this returns the document left over from earlier calls, which is
-			// empty if none loaded.
+			// On cancellation this returns the empty document made for this call.
 			if(CancelParse) //если общая ошибка - немедленный выход 
 				return doc;
 			

@@ -49,6 +49,25 @@ namespace VeldaRen.htmlParser.Tests
 		}
 
 		[Fact]
+		public void EHtmlParser_Parser_after_a_cancelled_call_parses_its_own_input()
+		{
+			EHtmlParser p = new EHtmlParser();
+			p.activate += (string e, ref bool cancel) => cancel = true;
+			Assert.Equal("<html><body>one</body></html>", p.Parser("<html><body>one</body></html>"));
+			Assert.Null(p.Parser("<html><body><!-- open</body></html>"));
+			Assert.Equal("<html><body>two</body></html>", p.Parser("<html><body>two</body></html>"));
+		}
+
+		[Fact]
+		public void EHtmlParser_Parser2DOM_after_a_cancelled_call_parses_its_own_input()
+		{
+			EHtmlParser p = new EHtmlParser();
+			Assert.Equal("<html><body>first</body></html>", p.Parser2DOM("<html><body>first</body></html>").OuterXml);
+			Assert.Null(p.Parser2DOM("</x>").DocumentElement);
+			Assert.Equal("<html><body>third</body></html>", p.Parser2DOM("<html><body>third</body></html>").OuterXml);
+		}
+
+		[Fact]
 		public void StmlParser_gives_xml_with_refIds_and_a_reference_of_source_offsets()
 		{
 			const string src = "<html><body><a href=\"x.html\">Go</a><img src=a.png></body></html>";
