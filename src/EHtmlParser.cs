@@ -162,8 +162,8 @@ namespace VeldaRen.htmlParser
 			this.htmlString = htmlString;
 			doc = new XmlDocument();
 			
-			// Subscribes again on every call, so repeated calls stack duplicate handlers; EHandler
-			// only cancels on parser errors.
+			// Subscribed once, however many calls there are; EHandler only cancels on parser errors.
+			activate -= new ParserEventHendler(EHandler);
 			activate += new ParserEventHendler(EHandler);
 			
 			xmlString = this.Parser(htmlString);

@@ -59,12 +59,14 @@ namespace VeldaRen.htmlParser
 		public ArrayList TokenList(string htmlString)
 		{
 			this.htmlString = htmlString;
+			// Each call reads its own string from the start into a new list.
+			forward=lexemeBeginning=volumeBeginning=state=0;
+			tagInside=false;
+			tokenList=new ArrayList();
 			
 			Symbol token;
 			do
 			{
-				// The state persists between calls; GetToken resets it to 0, while eof returns
-				// leave it unchanged.
 				token = NextToken();
 				if (token.Type != sym.dummy) tokenList.Add(token);
 				
@@ -367,9 +369,10 @@ namespace VeldaRen.htmlParser
 							}
 							catch (EOFLexerException)
 							{
-								currentPosition=forward-currentLineForward;
-								eofSym=new Symbol(sym.eof, "");
-								return eofSym;
+								// Text that runs to the end of the input is returned; the next call
+								// gives eof.
+								Retract();
+								return GetToken(sym.text);
 							}
 						}
 						break;
@@ -538,7 +541,7 @@ namespace VeldaRen.htmlParser
 						{
 							Retract();
 							valueSym=GetToken(sym.attr);
-							string s1 = nameSym.Value.Substring(0, nameSym.Value.Length-1);
+							string s1 = nameSym.Value.Substring(0, nameSym.Value.Length-1).Trim();
 							string s2 = valueSym.Value.Trim();
 							if(!IsInArray(attrList, s1))
 							{
@@ -574,7 +577,7 @@ namespace VeldaRen.htmlParser
 						if(ch=='"')
 						{
 							valueSym=GetToken(sym.attr);
-							string s1 = nameSym.Value.Substring(0, nameSym.Value.Length-1);
+							string s1 = nameSym.Value.Substring(0, nameSym.Value.Length-1).Trim();
 							string s2 = valueSym.Value.Trim();
 							if(!IsInArray(attrList, s1))
 							{
@@ -610,7 +613,7 @@ namespace VeldaRen.htmlParser
 						if(ch=='\'')
 						{
 							valueSym=GetToken(sym.attr);
-							string s1 = nameSym.Value.Substring(0, nameSym.Value.Length-1);
+							string s1 = nameSym.Value.Substring(0, nameSym.Value.Length-1).Trim();
 							string s2 = valueSym.Value.Trim();
 							if(!IsInArray(attrList, s1))
 							{
@@ -643,7 +646,12 @@ namespace VeldaRen.htmlParser
 						}
 
 						// "<!-" means a comment, so this is not a doctype; control moves on to the
-						// comment automaton.
+						// comment automaton. The '<' and '!' before it are read over.
+						if(ch=='<' || ch=='!')
+						{
+							state=60;
+							break;
+						}
 						if(ch=='-')
 						{
 							//переходим в состояние обычного тэга
@@ -750,6 +758,7 @@ namespace VeldaRen.htmlParser
 				
 							if(ch=='>')
 							{
+								tagInside=false;
 								nameSym=GetToken(sym.comment);
 								return nameSym;
 							}

@@ -24,16 +24,16 @@ namespace VeldaRen.htmlParser
 			{
 				int L = source.Length;
 				int begIndex = source.IndexOf("<!--", forwardIndx) ;
-				// The end marker is searched from the same offset, not after begIndex, so a stray
-				// "-->" before the next "<!--" splices out the text between them.
-				int endIndex = source.IndexOf("-->", forwardIndx);
+				// The end marker is searched from the opener when there is one, so a stray "-->"
+				// before the next "<!--" stays in the text.
+				int endIndex = source.IndexOf("-->", Math.Max(begIndex, forwardIndx));
 				if(begIndex>=0 && endIndex>=0)
 				{
 					string res1=source.Substring(0, begIndex);
 					string res2=source.Substring(endIndex+3);
 					source=res1+res2;
-					// An unmatched opener or closer throws instead of silently keeping part of a
-					// block.
+					// An unmatched opener, or a closer with no opener after it, throws instead of
+					// silently keeping part of a block.
 					forwardIndx=begIndex;
 				}
 				else if (begIndex>=0 && endIndex<0) error("deleteComments");
@@ -55,7 +55,7 @@ namespace VeldaRen.htmlParser
 			{
 				int L = source.Length;
 				int begIndex = source.IndexOf("<script", forwardIndx) ;
-				int endIndex = source.IndexOf("</script>", forwardIndx);
+				int endIndex = source.IndexOf("</script>", Math.Max(begIndex, forwardIndx));
 				if(begIndex>=0 && endIndex>=0)
 				{
 					string res1=source.Substring(0, begIndex);
@@ -131,7 +131,7 @@ namespace VeldaRen.htmlParser
 					string res1=source.Substring(0, begIndex);
 					string res2=source.Substring(endIndex+1);
 					source=res1+repSimbol+res2;
-					forwardIndx=begIndex;
+					forwardIndx=begIndex+repSimbol.Length;
 				}
 				else if (begIndex>=0 && endIndex<0) 
 				{
@@ -175,6 +175,8 @@ namespace VeldaRen.htmlParser
 					
 					//работаем до первого вхождения любого тэга 
 					forwardIndx = source.IndexOf('<', countNeedChar);
+					// With no '<' after the tag, the close tag is looked for at the end.
+					if(forwardIndx < 0) forwardIndx = L;
 					
 					//вычисления для необходимого и достаточного количества символов
 					int count=0;

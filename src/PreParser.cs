@@ -101,7 +101,7 @@ namespace VeldaRen.htmlParser
 				if(token.Type == sym.text)
 				{
 					string newStr = replySimbol(token.Value, reply);
-					if(newStr.Length != 0)
+					if(token.Value.IndexOf('&') >= 0)
 					{
 						Symbol newSym = new Symbol(sym.text, newStr, token.Begin, token.End);
 
@@ -144,9 +144,8 @@ namespace VeldaRen.htmlParser
 
 					ret = front + repSimbol + rear;
 
-					// Scanning resumes where the entity began, so an '&' inside the replacement
-					// text is replaced again.
-					indexFrom = currentStart;
+					// Scanning resumes after the replacement text, so an '&' inside it is kept.
+					indexFrom = currentStart + repSimbol.Length;
 					noSimbol = false;
 				}
 				else if (currentStart >= 0 && currentEnd < 0)  // "bbb & ccc" -> "bbb   ccc"

@@ -48,6 +48,10 @@ namespace VeldaRen.htmlParser
 		public ArrayList TokenList(string htmlString)
 		{	
 			this.htmlString = htmlString;
+			// Each call reads its own string from the start into a new list.
+			forward = lexemeBeginning = volumeBeginning = state = 0;
+			tagInside = false;
+			tokenList = new ArrayList();
 			Symbol nextToken;
 
 			do{
@@ -88,7 +92,7 @@ namespace VeldaRen.htmlParser
 							else
 							{
 								// Records where the token starts; Fail() then moves to the next
-								// scanner group, beginning with the left tag scanner.
+								// scanner group, beginning with the script scanner.
 								volumeBeginning = forward - 1;
 								state = Fail();
 							}
@@ -305,7 +309,7 @@ namespace VeldaRen.htmlParser
 								value = GetToken(sym.attr);
 
 								// For example, "href=" becomes the key "href".
-								newKey = attribute.Value.Substring(0, attribute.Value.Length - 1);
+								newKey = attribute.Value.Substring(0, attribute.Value.Length - 1).Trim();
 								nameEqual = value.Value.Trim();
 
 								if(IsInArray(attrList, newKey) == false)
@@ -339,7 +343,7 @@ namespace VeldaRen.htmlParser
 								value = GetToken(sym.attr);
 
 								// attr = "attrValue"
-								newKey = attribute.Value.Substring(0, attribute.Value.Length - 1);
+								newKey = attribute.Value.Substring(0, attribute.Value.Length - 1).Trim();
 								nameDQ = value.Value.Trim();
 								
 								if(IsInArray(attrList, newKey) == false)
@@ -369,7 +373,7 @@ namespace VeldaRen.htmlParser
 								value = GetToken(sym.attr);
 
 								// attr = 'attrValue'
-								newKey = attribute.Value.Substring(0, attribute.Value.Length - 1);
+								newKey = attribute.Value.Substring(0, attribute.Value.Length - 1).Trim();
 								nameSQ = value.Value.Trim();
 								
 								if(IsInArray(attrList, newKey) == false)
@@ -428,6 +432,7 @@ namespace VeldaRen.htmlParser
 							{
 								// Skips the '<' so the doctype token starts at '!'.
 								volumeBeginning ++;
+								tagInside = false;
 								retSymbol = GetToken(sym.docType);						
 							
 								return retSymbol;
@@ -500,6 +505,7 @@ namespace VeldaRen.htmlParser
 						case 76: c = NextChar();
 							if(c == '>')
 							{
+								tagInside = false;
 								retSymbol = GetToken(sym.comment);
 
 								return retSymbol;
@@ -571,6 +577,12 @@ namespace VeldaRen.htmlParser
 			}
 			catch(EOFLexerException)
 			{
+				// Text that runs to the end of the input is returned; the next call gives eof.
+				if(state == 40)
+				{
+					Retract();
+					return GetToken(sym.text);
+				}
 				// At the end of input, the eof token carries the last position; currentPosition is
 				// the column on the final line.
 				currentPosition = forward - 	currentLineForward;
@@ -588,7 +600,11 @@ namespace VeldaRen.htmlParser
 			
 			switch(start)
 			{
-				case 0: start = 10;
+				// The script scanner is tried first, since the left tag scanner would take
+				// "<script" as a tag.
+				case 0: start = 80;
+					break;
+				case 80: start = 10;
 					break;
 				case 10: start = 20;
 					break;

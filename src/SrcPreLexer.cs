@@ -31,7 +31,7 @@ namespace VeldaRen.htmlParser
 				end2 = finalString.IndexOf("-->", pos);
 				// A "-->" before the next "<!--" is stepped past. When neither is found, both are
 				// -1, so this branch is skipped and the loop ends in the last else.
-				if (end2<begin) pos = begin+1;
+				if ((end2<begin) & (end2>=0)) pos = end2+1;
 				else
 					if ((begin >= 0) & (end2 >= 0))
 					{
@@ -76,7 +76,7 @@ namespace VeldaRen.htmlParser
 				// This only matches lower case, so it relies on toLower having run first.
 				begin = finalString.IndexOf("<script", pos);
 				end2 = finalString.IndexOf("</script>", pos);
-				if (end2<begin) pos = begin+1;
+				if ((end2<begin) & (end2>=0)) pos = end2+1;
 				else
 					if ((begin >= 0) & (end2 >= 0))
 				{

@@ -72,9 +72,9 @@ namespace VeldaRen.htmlParser
 
 			int nameBegin = StartTagName(xe).Begin;
 			int nameEnd = EndTagName(xe).End;
-			// A zero offset is treated as "no position", so a name beginning at index 0 of the
-			// source gives (-1,-1).
-			if ((nameBegin != 0) & (nameEnd != 0))
+			// A zero or -1 offset is treated as "no position", so a name beginning at index 0 of
+			// the source, or a missing name, gives (-1,-1).
+			if ((nameBegin > 0) & (nameEnd > 0))
 			{
 				// Scans left from the start of the tag name to the '<' that opens it, then forward
 				// from the end-tag name to its closing '>', so the span covers the whole element.
@@ -99,7 +99,7 @@ namespace VeldaRen.htmlParser
 
 			int nameBegin = StartTagName(xe).Begin;
 			int nameEnd = StartTagName(xe).End;
-			if ((nameBegin != 0) & (nameEnd != 0))
+			if ((nameBegin > 0) & (nameEnd > 0))
 			{
 				begin = BackIndexOf(htmlString, '<', nameBegin);
 				end = htmlString.IndexOf('>', nameEnd);
@@ -120,7 +120,7 @@ namespace VeldaRen.htmlParser
 
 			int nameBegin = EndTagName(xe).Begin;
 			int nameEnd = EndTagName(xe).End;
-			if ((nameBegin != 0) & (nameEnd != 0))
+			if ((nameBegin > 0) & (nameEnd > 0))
 			{
 				begin = BackIndexOf(htmlString, '<', nameBegin);
 				end = htmlString.IndexOf('>', nameEnd);

@@ -90,7 +90,7 @@ namespace VeldaRen.htmlParser.Tests
 		{
 			XmlDocument xmlDoc, refDoc;
 			new StmlParser().Parser2DOM("<html><body><p>unclosed", out xmlDoc, out refDoc);
-			Assert.Equal("<html refId=\"0\"><body refId=\"1\"><p refId=\"2\"></p></body></html>", xmlDoc.OuterXml);
+			Assert.Equal("<html refId=\"0\"><body refId=\"1\"><p refId=\"2\">unclosed</p></body></html>", xmlDoc.OuterXml);
 			Assert.Equal(3, refDoc.SelectNodes("//srcTag/endTag").Count);
 		}
 
@@ -126,6 +126,13 @@ namespace VeldaRen.htmlParser.Tests
 			Assert.True(p.AttrValue(a, "it's").isEqual(new Pair(-1, -1)));
 			Assert.True(p.EndTagBrackets(p.TagPointer("3")).isEqual(new Pair(-1, -1)));
 			Assert.True(p.TagBrackets(p.TagPointer("3")).isEqual(new Pair(-1, -1)));
+
+			// An element with no endTag node has no end brackets either.
+			XmlDocument d = new XmlDocument();
+			d.LoadXml("<srcTag><tagName begin=\"2\" end=\"2\"/></srcTag>");
+			p = new StmlPointer(src, d);
+			Assert.True(p.EndTagBrackets(d.DocumentElement).isEqual(new Pair(-1, -1)));
+			Assert.True(p.TagBrackets(d.DocumentElement).isEqual(new Pair(-1, -1)));
 		}
 
 		[Fact]

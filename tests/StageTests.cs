@@ -1,4 +1,6 @@
+using System;
 using System.Collections;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace VeldaRen.htmlParser.Tests
@@ -17,6 +19,14 @@ namespace VeldaRen.htmlParser.Tests
 			return new ArrayList(symbols);
 		}
 
+		// Fails, rather than hangs, when the call does not return.
+		static string Within(Func<string> call)
+		{
+			Task<string> t = Task.Run(call);
+			Assert.True(t.Wait(5000), "the call did not return");
+			return t.Result;
+		}
+
 		[Fact]
 		public void PreLexer_cleans_the_text_for_the_lexer()
 		{
@@ -33,6 +43,12 @@ namespace VeldaRen.htmlParser.Tests
 			// A close tag already in place is not added again.
 			Assert.Equal("<img src=x></img><img src=y></img><b>",
 				p.addUnclosed("<img src=x><img src=y></img><b>", "<img", "</img>"));
+			Assert.Equal("<b></b><img src=x></img>", p.addUnclosed("<b></b><img src=x>", "<img", "</img>"));
+			// A stray closer before a block stays, and the block alone goes.
+			Assert.Equal("a --> b  d", p.deleteComments("a --> b <!-- c --> d"));
+			Assert.Equal("a </script> b  d", p.deleteScripts("a </script> b <script>c</script> d"));
+			// An entity in the replacement is not replaced again.
+			Assert.Equal("a&amp;b", Within(() => p.replaceSimbol("a&nbsp;b", "&amp;")));
 		}
 
 		[Fact]
@@ -53,6 +69,7 @@ namespace VeldaRen.htmlParser.Tests
 			string s = p.replaceSimbol(p.deleteTag(p.deleteScripts(p.deleteComments(p.toLower(src))), "<!doctype"));
 			Assert.Equal(new string(' ', 15) + "<p>a     b" + new string(' ', 30) + "--><!-- open", s);
 			Assert.Equal(src.Length, s.Length);
+			Assert.Equal("a --> b            d", p.deleteComments("a --> b <!-- c --> d"));
 		}
 
 		[Fact]
@@ -63,6 +80,12 @@ namespace VeldaRen.htmlParser.Tests
 				Tokens(new Lexer().TokenList("<a href=\"x\" b=c d b=e>t</a>")));
 			Assert.Equal("{lTag:i:0:0}{attr:v='$b':0:0}{endTag:>:0:0}{docType:<!doctype x:0:0}{endTag:>:0:0}{eof::0:0}",
 				Tokens(new Lexer().TokenList("<i v=<b><!doctype x>")));
+
+			Lexer lex = new Lexer();
+			lex.TokenList("<a>x</a>");
+			// Comments are comment tokens, and text is kept up to the end.
+			Assert.Equal("{lTag:p:0:0}{endTag:>:0:0}{comment:<!-- a > b -->:0:0}{text:t:0:0}{rTag:p:0:0}{endTag:>:0:0}" +
+				"{text:end:0:0}{eof::0:0}", Tokens(lex.TokenList("<p><!-- a > b -->t</p>end")));
 		}
 
 		[Fact]
@@ -71,6 +94,10 @@ namespace VeldaRen.htmlParser.Tests
 			Assert.Equal("{lTag:a:1:1}{attr:href=\"x\":8:10}{attr:b='c':14:14}{attr:d='d':16:16}{endTag:>:21:21}" +
 				"{text:t:22:22}{rTag:a:25:25}{endTag:>:26:26}{eof::27:27}",
 				Tokens(new SrcLexer().TokenList("<a href=\"x\" b=c d b=e>t</a>")));
+			// Text right after a comment or doctype is text, and a script is one token.
+			Assert.Equal("{docType:!x>:1:3}{text:a:4:4}{comment:<!-- c -->:5:14}{text:b:15:15}" +
+				"{script:<script src=y>c<d</script>:16:41}{lTag:b:43:43}{endTag:>:44:44}{eof::45:45}",
+				Tokens(new SrcLexer().TokenList("<!x>a<!-- c -->b<script src=y>c<d</script><b>")));
 		}
 
 		[Fact]
@@ -92,6 +119,10 @@ namespace VeldaRen.htmlParser.Tests
 				"{rTag:img:27:29}{endTag:>:30:30}{text:a+b c:31:39}{rTag:b:42:42}{endTag:>:43:43}{eof::44:44}", Tokens(l));
 			Assert.Equal("a b c", p.replySimbol("a&nbsp;b&c", " "));
 			Assert.Equal("", p.replySimbol("no entity", " "));
+			Assert.Equal("a&amp;b", Within(() => p.replySimbol("a&nbsp;b", "&amp;")));
+			l = List(new Symbol(sym.text, "&nbsp;"), new Symbol(sym.eof));
+			p.DeleteSimbol(l, "");
+			Assert.Equal("{text::0:0}{eof::0:0}", Tokens(l));
 		}
 
 		[Fact]
@@ -111,7 +142,7 @@ namespace VeldaRen.htmlParser.Tests
 
 			p = new Parser();
 			p.Parse(new Lexer().TokenList("<html><body>open"));
-			Assert.Equal("<html><body></body></html>", p.XmlOut());
+			Assert.Equal("<html><body>open</body></html>", p.XmlOut());
 
 			ErrorParserException e = Assert.Throws<ErrorParserException>(
 				() => new Parser().Parse(new Lexer().TokenList("<!doctype html><html></html>")));
