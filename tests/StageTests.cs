@@ -81,9 +81,10 @@ namespace VeldaRen.htmlParser.Tests
 			Assert.Equal("{lTag:i:0:0}{attr:v='$b':0:0}{endTag:>:0:0}{docType:<!doctype x:0:0}{endTag:>:0:0}{eof::0:0}",
 				Tokens(new Lexer().TokenList("<i v=<b><!doctype x>")));
 
+			// A second call on the same lexer reads only its own string; comments are comment
+			// tokens, and text is kept up to the end.
 			Lexer lex = new Lexer();
 			lex.TokenList("<a>x</a>");
-			// Comments are comment tokens, and text is kept up to the end.
 			Assert.Equal("{lTag:p:0:0}{endTag:>:0:0}{comment:<!-- a > b -->:0:0}{text:t:0:0}{rTag:p:0:0}{endTag:>:0:0}" +
 				"{text:end:0:0}{eof::0:0}", Tokens(lex.TokenList("<p><!-- a > b -->t</p>end")));
 		}
