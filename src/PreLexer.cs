@@ -22,7 +22,6 @@ namespace VeldaRen.htmlParser
 
 			while(true)
 			{
-				int L = source.Length;
 				int begIndex = source.IndexOf("<!--", forwardIndx) ;
 				// The end marker is searched from the opener when there is one, so a stray "-->"
 				// before the next "<!--" stays in the text.
@@ -53,7 +52,6 @@ namespace VeldaRen.htmlParser
 
 			while(true)
 			{
-				int L = source.Length;
 				int begIndex = source.IndexOf("<script", forwardIndx) ;
 				int endIndex = source.IndexOf("</script>", Math.Max(begIndex, forwardIndx));
 				if(begIndex>=0 && endIndex>=0)
@@ -82,7 +80,6 @@ namespace VeldaRen.htmlParser
 			{
 				int begIndex = -1;
 				int endIndex = -1;
-				int L = source.Length;
 			
 				begIndex = source.IndexOf(tag, forwardIndx) ;
 				if(begIndex >= 0) 

@@ -26,7 +26,6 @@ namespace VeldaRen.htmlParser
 
 			do
 			{
-				int l = finalString.Length;
 				begin = finalString.IndexOf("<!--", pos);
 				end2 = finalString.IndexOf("-->", pos);
 				// A "-->" before the next "<!--" is stepped past. When neither is found, both are
@@ -72,7 +71,6 @@ namespace VeldaRen.htmlParser
 
 			do
 			{
-				int l = finalString.Length;
 				// This only matches lower case, so it relies on toLower having run first.
 				begin = finalString.IndexOf("<script", pos);
 				end2 = finalString.IndexOf("</script>", pos);
@@ -118,7 +116,6 @@ namespace VeldaRen.htmlParser
 			{
 				begin = -1;
 				end2 = -1;
-				int l = finalString.Length;
 				begin = finalString.IndexOf(tag,pos);
 				// Blanks from the tag text up to the first '>' that follows it, so an unclosed
 				// match is stepped over.
@@ -163,7 +160,6 @@ namespace VeldaRen.htmlParser
 			{
 				begin = -1;
 				end2 = -1;
-				int l = finalString.Length;
 				begin = finalString.IndexOf('&',pos);
 
 				// A ';' must appear within 10 characters of '&' for the pair to be taken as one
