@@ -272,9 +272,9 @@ namespace VeldaRen.htmlParser
 			{
 				Symbol temp=gProd[prod, subProd, i];
 
-				// Cells with a zero-valued type (the nul placeholders) are not pushed.
-				if ((int)temp.Type != 0) {
-					gStack.Push( (Symbol)temp );
+				// The nul placeholder cells are not pushed.
+				if (temp.Type != sym.nul) {
+					gStack.Push(temp);
 				}
 						
 			}

@@ -63,13 +63,13 @@ namespace VeldaRen.htmlParser
 
 		public bool IsTerminal()
 		{
-			if ((int)symbolType >= (int)sym.lTag) return true;
+			if (symbolType >= sym.lTag) return true;
 			else return false;
 		}
 
 		public bool IsNonTerminal()
 		{
-			if ((int)symbolType < (int)sym.lTag) return true;
+			if (symbolType < sym.lTag) return true;
 			else return false;
 		}
 
