@@ -31,8 +31,8 @@ namespace VeldaRen.htmlParser
 			// the pair at i and i+1 always exists.
 			for( int i = 0; i < tokensList.Count - 1; i ++)
 			{
-				Symbol sym = (Symbol)tokensList[i];
-				if(sym.Type == tagType && sym.Value == val)
+				Symbol token = (Symbol)tokensList[i];
+				if(token.Type == tagType && token.Value == val)
 				{
 					// Removes the following token before the match itself, so index i still points
 					// at the matched token when it is removed.

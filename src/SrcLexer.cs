@@ -72,7 +72,7 @@ namespace VeldaRen.htmlParser
 			Symbol attribute = new Symbol(sym.attr, "");
 			Symbol value = new Symbol(sym.attr, "");
 			
-			string key, newKey, nameEqual, nameDQ, nameSQ;
+			string key, newKey, unquotedValue, doubleQuotedValue, singleQuotedValue;
 			Symbol retSymbol;
 
 
@@ -310,7 +310,7 @@ namespace VeldaRen.htmlParser
 
 								// For example, "href=" becomes the key "href".
 								newKey = attribute.Value.Substring(0, attribute.Value.Length - 1).Trim();
-								nameEqual = value.Value.Trim();
+								unquotedValue = value.Value.Trim();
 
 								if(IsInArray(attrList, newKey) == false)
 								{
@@ -318,7 +318,7 @@ namespace VeldaRen.htmlParser
 									// A '<' inside a value is replaced by '$' so the XML output
 									// stays well-formed.
 									retSymbol = new Symbol(sym.attr, newKey.Trim() + "='" + 
-										nameEqual.Replace('<', '$') + "'",
+										unquotedValue.Replace('<', '$') + "'",
 										volumeBeginning, forward - 1);
 									
 									return retSymbol;
@@ -344,13 +344,13 @@ namespace VeldaRen.htmlParser
 
 								// attr = "attrValue"
 								newKey = attribute.Value.Substring(0, attribute.Value.Length - 1).Trim();
-								nameDQ = value.Value.Trim();
+								doubleQuotedValue = value.Value.Trim();
 								
 								if(IsInArray(attrList, newKey) == false)
 								{
 									attrList.Add(newKey);
 									retSymbol = new Symbol(sym.attr, newKey.Trim() + "=" + 
-										nameDQ.Replace('<', '$'),
+										doubleQuotedValue.Replace('<', '$'),
 										volumeBeginning, forward - 1);
 								
 									return retSymbol;
@@ -374,13 +374,13 @@ namespace VeldaRen.htmlParser
 
 								// attr = 'attrValue'
 								newKey = attribute.Value.Substring(0, attribute.Value.Length - 1).Trim();
-								nameSQ = value.Value.Trim();
+								singleQuotedValue = value.Value.Trim();
 								
 								if(IsInArray(attrList, newKey) == false)
 								{
 									attrList.Add(newKey);
 									retSymbol = new Symbol(sym.attr, newKey.Trim() + "=" + 
-										nameSQ.Replace('<', '$'),
+										singleQuotedValue.Replace('<', '$'),
 										volumeBeginning, forward - 1);
 									
 									return retSymbol;

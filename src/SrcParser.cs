@@ -117,24 +117,23 @@ namespace VeldaRen.htmlParser
                 "<!ATTLIST endTag begin CDATA #REQUIRED end CDATA #REQUIRED>" +
                 "]>";
 
-			// This local hides the string field top; the RightTag case uses this.top on purpose.
-			Symbol top;
+			Symbol stackTop;
 			Symbol cur;
 			
 			do{
-				top = (Symbol)gStack.Peek();
+				stackTop = (Symbol)gStack.Peek();
 				cur = (Symbol)gString[gSymbol];
 
-				if(top.IsTerminal())
+				if(stackTop.IsTerminal())
 				{
-					if(top.Type == cur.Type)
+					if(stackTop.Type == cur.Type)
 					{
 						gStack.Pop();
 						gSymbol++;
 					}
 					else
 					{
-						if(top.Type == sym.eof)
+						if(stackTop.Type == sym.eof)
 							return;
 						else
 						{
@@ -146,7 +145,7 @@ namespace VeldaRen.htmlParser
 				{
 					// Picks the table entry by adding the two type values, so each nonterminal and
 					// terminal pair must give a different sum.
-					int prod = (int)top.Type + (int)cur.Type;
+					int prod = (int)stackTop.Type + (int)cur.Type;
 
 					switch(prod)
 					{
@@ -281,7 +280,7 @@ namespace VeldaRen.htmlParser
                             break;
 					}
 				}
-			} while( top.Type != sym.eof || cur.Type != sym.eof );
+			} while( stackTop.Type != sym.eof || cur.Type != sym.eof );
 		}
 
 		/// <summary>

@@ -106,8 +106,8 @@ namespace VeldaRen.htmlParser
 			bool end = false;
 			string front;
 			string back;
-			string comment;
-			string spaceComment = "";
+			string tagText;
+			string spaceTag = "";
 			string finalString = htmlString;
 			int pos = 0;
 			int begin,end2;
@@ -126,11 +126,11 @@ namespace VeldaRen.htmlParser
 					front = finalString.Substring(0,begin);
 					back  = finalString.Substring(end2+1);
 					int l2 = end2-begin;
-					comment = finalString.Substring(begin,l2+1);
-					spaceComment = "";
-					for (int i=0;i<comment.Length;i++) spaceComment = spaceComment + " ";
-					finalString = front + spaceComment + back;
-					pos = begin + comment.Length;
+					tagText = finalString.Substring(begin,l2+1);
+					spaceTag = "";
+					for (int i=0;i<tagText.Length;i++) spaceTag = spaceTag + " ";
+					finalString = front + spaceTag + back;
+					pos = begin + tagText.Length;
 				}
 				else
 					if ((begin >=0) & (end2 <0)) pos = begin+1;
