@@ -477,8 +477,7 @@ namespace VeldaRen.htmlParser
 						}
 						state=0;
 						//убираем атрибут из атрибутов тэга
-						valueSym=new Symbol(sym.dummy, "");
-						return valueSym;
+						return new Symbol(sym.dummy, "");
 					}
 					
 					case 53 :
@@ -554,8 +553,7 @@ namespace VeldaRen.htmlParser
 							}
 							state=0;
 							//убираем атрибут из атрибутов тэга
-							nameSym=new Symbol(sym.dummy, "");
-							return nameSym;
+							return new Symbol(sym.dummy, "");
 						}
 						state=56;
 						break;
@@ -590,8 +588,7 @@ namespace VeldaRen.htmlParser
 							}
 							state=0;
 							//убираем атрибут из атрибутов тэга
-							nameSym=new Symbol(sym.dummy, "");
-							return nameSym;
+							return new Symbol(sym.dummy, "");
 						}
 						state=57;
 						break;
@@ -624,8 +621,7 @@ namespace VeldaRen.htmlParser
 							}
 							state=0;
 							//убираем атрибут из атрибутов тэга
-							nameSym=new Symbol(sym.dummy, "");
-							return nameSym;
+							return new Symbol(sym.dummy, "");
 						}
 						state=58;
 						break;
@@ -682,8 +678,7 @@ namespace VeldaRen.htmlParser
 							// The '>' is left in the input so the end-tag automaton (30) emits
 							// endTag after the docType token.
 							Retract();
-							nameSym=GetToken(sym.docType);
-							return nameSym;
+							return GetToken(sym.docType);
 						}
 						state=61;
 						break;
@@ -759,8 +754,7 @@ namespace VeldaRen.htmlParser
 							if(ch=='>')
 							{
 								tagInside=false;
-								nameSym=GetToken(sym.comment);
-								return nameSym;
+								return GetToken(sym.comment);
 							}
 							state=71;
 							break;							
